@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace JalroNex.Game
+{
+    public class Entity : MonoBehaviour
+    {
+    }
+}
