@@ -1,0 +1,11 @@
+using System;
+
+namespace JalroNex.Game
+{
+    public interface IHealthContainer
+    {
+        int Health { get; set; }
+        Action OnHealthChanged { get; set; }
+        void HealthChanged();
+    }
+}

@@ -1,0 +1,8 @@
+namespace JalroNex.Game.World
+{
+    public enum WorldTime
+    {
+        Day,
+        Night
+    }
+}

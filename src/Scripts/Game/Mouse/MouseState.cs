@@ -1,0 +1,8 @@
+namespace JalroNex.Game.Mouse
+{
+    public enum MouseState
+    {
+        None,
+        Building
+    }
+}
