@@ -92,6 +92,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)components.FirstOrDefault(c => c is T && !c.destroyed);
 
+        public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
+
         public bool TryGetComponent<T>(out T component)
         {
             component = GetComponent<T>();
@@ -512,7 +514,7 @@ namespace UnityEngine
 
         private static GameObject CopyTree(GameObject original, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(original.name, original.transform.GetType()) { layer = original.layer, tag = original.tag };
+            var copy = new GameObject(original.name + (map.Count == 0 ? "(Clone)" : ""), original.transform.GetType()) { layer = original.layer, tag = original.tag };
             map[original] = copy;
             map[original.transform] = copy.transform;
             foreach (var component in original.components.Skip(1))
