@@ -212,7 +212,7 @@ namespace JalroNex.Game.Enemies
                     {
                         if (_hitCooldownTime >= EnemyData.HitCooldown)
                         {
-                            var block = WorldBlocks.GetBlock((Vector3)hit.point);
+                            var block = WorldBlocks.GetBlockSafe((Vector3)hit.point);
                             if (block != null)
                             {
                                 block.Health -= EnemyData.Damage;
