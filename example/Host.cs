@@ -80,7 +80,8 @@ namespace JalroNex.Example
         {
             if (!gameObject.activeSelf) return;
             var indent = new string(' ', depth * 2);
-            text.AppendLine($"{indent}{gameObject.name} {gameObject.transform.position}");
+            var scale = gameObject.transform.localScale;
+            text.AppendLine($"{indent}{gameObject.name} {gameObject.transform.position}{(scale.x == 1f && scale.y == 1f ? "" : " scale " + scale)}");
             foreach (var component in gameObject.GetComponents<Component>().Skip(1))
                 text.AppendLine($"{indent}  - {component.GetType().Name}{Describe(component)}");
             for (var i = 0; i < gameObject.transform.childCount; i++)

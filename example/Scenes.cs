@@ -29,7 +29,7 @@ namespace JalroNex.Example
     {
         public static readonly Vector2[] Mares = { new(-2f, 0f), new(0f, 0f), new(2f, 0f) };
         public static readonly Vector2 Tree = new(-6f, 4f), Rock = new(6f, 4f);
-        public static readonly Vector2[] SpawnPoints = { new(-12f, -8f), new(12f, -8f) };
+        public static readonly Vector2[] SpawnPoints = { new(-11.5f, -7.5f), new(11.5f, -7.5f) };
 
         private static readonly ResourceData Wood = Resource("wood", "Wood", 50), Stone = Resource("stone", "Stone", 20);
         private static readonly Tile[] Cracks = Enumerable.Range(1, 5).Select(i => Tile("crack " + i)).ToArray();
@@ -89,7 +89,7 @@ namespace JalroNex.Example
                 .Set("_nameText", name.GetComponent<TMP_Text>()).Set("_text", text.GetComponent<TMP_Text>())
                 .Set("_mainImage", portrait.GetComponent<Image>()).Set("_eyeImage", eyes.GetComponent<Image>()).Set("_mouthImage", mouth.GetComponent<Image>());
             dialogue.GetComponent<Guide>().Set("_image", picture.GetComponent<Image>())
-                .Set("_guideParts", Items<Guide>("GuidePart", new object[] { Art("guide selecting"), 1 }, new object[] { Art("guide building"), 2 }));
+                .Set("_guideParts", Items<Guide>("GuidePart", new object[] { Art("guide selecting"), 1 }, new object[] { Art("guide building"), 2 }, new object[] { null, 3 }));
         }
 
         private static void Game()

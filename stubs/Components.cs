@@ -144,16 +144,16 @@ namespace UnityEngine
         public bool isKinematic;
         [NonSerialized] private Vector3? _last;
 
-        /// <summary>Puts each body that its move left inside a static collider back where it was.</summary>
+        /// <summary>Puts each body that its move left inside a static collider back at its last free place.</summary>
         internal static void Step()
         {
-            var colliders = Engine.Components<Collider2D>().ToList();
+            var colliders = Engine.Components<Collider2D>().Where(c => c.GetComponent<Rigidbody2D>() == null).ToList();
             foreach (var body in Engine.Components<Rigidbody2D>().Where(b => !b.isKinematic))
             {
                 var own = body.GetComponent<Collider2D>();
-                if (own && body._last is { } last && colliders.Any(c => c.GetComponent<Rigidbody2D>() == null && own.Overlaps(c)))
-                    body.transform.position = last;
-                body._last = body.transform.position;
+                if (!own) continue;
+                if (!colliders.Any(own.Overlaps)) body._last = body.transform.position;
+                else if (body._last is { } last) body.transform.position = last;
             }
         }
     }
