@@ -40,7 +40,7 @@ namespace JalroNex.Example
             Application.version = typeof(UnitManager).Assembly.GetName().Version.ToString(3);
             Block("Wooden Wall", 100, (Wood, 10));
             Block("Stone Wall", 200, (Stone, 10), (Wood, 5));
-            foreach (var folder in new[] { "Bangs", "ManeBacks", "Tails", "Cutiemarks" })
+            foreach (var folder in new[] { "Bangs", "ManeBacks", "Tails", "CutieMarks" })
                 for (var i = 1; i <= 3; i++)
                     UnityEngine.Resources.Add("Mares/" + folder, Art(folder.ToLower().TrimEnd('s') + " " + i));
             Enemy("Enemy", difficulty: 1, count: 2, damage: 25);

@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -192,7 +191,8 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                ExceptionDispatchInfo.Throw(e.InnerException);
+                // As Unity does, an exception in a message is logged and the frame goes on.
+                Debug.LogError($"{e.InnerException.GetType().Name}: {e.InnerException.Message} ({GetType().Name}.{message})");
             }
         }
     }

@@ -38,7 +38,7 @@ namespace JalroNex.Game
             if (time != WorldTime.Day) return;
 
             _nightsSurvived++;
-            if (_nightsSurvived >= _nightsToWin)
+            if (_nightsSurvived >= _nightsToWin && UnitManager.UnitCount > 0)
                 PopupManager.OpenPopup(_winPanel);
         }
     }
