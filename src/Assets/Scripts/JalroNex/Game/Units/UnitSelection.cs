@@ -90,6 +90,7 @@ namespace JalroNex.Game.Units
 
             if (Input.GetMouseButtonUp(0) && _isSelectionDragged)
             {
+                _isSelectionDragged = false;
                 var endSelectionMousePos = (Vector2)Input.mousePosition;
                 var worldStart = (Vector2)_mainCamera.ScreenToWorldPoint(_startSelectionMousePos);
                 var worldEnd = (Vector2)_mainCamera.ScreenToWorldPoint(endSelectionMousePos);
