@@ -35,7 +35,7 @@ namespace JalroNex.Tests
 
         protected static void WaitUntil(Func<bool> condition, float seconds)
         {
-            for (var t = 0f; t < seconds && !condition(); t += 0.25f) Run("wait 0.25");
+            for (var t = 0f; t < seconds && !condition(); t += Host.FrameTime) Run("wait " + Host.FrameTime);
             Assert.True(condition());
         }
 
