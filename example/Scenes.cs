@@ -29,7 +29,7 @@ namespace JalroNex.Example
     {
         public static readonly Vector2[] Mares = { new(-2f, 0f), new(0f, 0f), new(2f, 0f) };
         public static readonly Vector2 Tree = new(-6f, 4f), Rock = new(6f, 4f);
-        public static readonly Vector2[] SpawnPoints = { new(-11.5f, -7.5f), new(11.5f, -7.5f) };
+        public static readonly Vector2[] SpawnPoints = { new(-12f, -8f), new(12f, -8f) };
 
         private static readonly ResourceData Wood = Resource("wood", "Wood", 50), Stone = Resource("stone", "Stone", 20);
         private static readonly Tile[] Cracks = Enumerable.Range(1, 5).Select(i => Tile("crack " + i)).ToArray();

@@ -106,7 +106,10 @@ namespace JalroNex.Tests
         [Fact]
         public void Dawn_EnemiesDropTheirMaresAndVanishAndTheThirdDawnIsAWin()
         {
-            BuildWalls(Scenes.SpawnPoints);
+            Run("mouse 600 300", "press 0", "mouse 950 550", "release 0", "click " + At(Scenes.Tree));
+            WaitUntil(() => Wood == 100, 10f);
+            var corners = new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(-0.5f, 0.5f), new Vector2(0.5f, 0.5f) };
+            BuildWalls(Scenes.SpawnPoints.SelectMany(p => corners.Select(c => p + c)).ToArray());
             WaitForNight();
             WaitUntil(() => Enemies.Count(e => e.IsWithMare) == 2, 10f);
             WaitUntil(() => DayNightCycle.WorldTime == WorldTime.Day, 41f);
