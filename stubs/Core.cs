@@ -28,8 +28,6 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object obj) => ((GameObject)obj).keep = true;
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             var copy = Engine.Clone(original as GameObject);

@@ -45,7 +45,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public static Vector3 zero => default;
         public static Vector3 one => new(1f, 1f, 1f);
         public float sqrMagnitude => x * x + y * y + z * z;
 
