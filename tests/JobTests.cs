@@ -137,14 +137,15 @@ namespace JalroNex.Tests
         {
             BuildWalls(new Vector2(0.5f, -3.5f));
             var block = WorldBlocks.GetBlock(new Vector3Int(0, -4, 0));
+            var cracks = Find("Cracks").GetComponent<UnityEngine.Tilemaps.Tilemap>().tiles;
             block.Health = 25;
-            Assert.Equal("crack 4", Find("Cracks").GetComponent<UnityEngine.Tilemaps.Tilemap>().tiles.Values.Single().name);
+            Assert.Equal("crack 4", cracks.Values.Single().name);
             Run("click " + WallButton, "click " + At(new Vector2(0.5f, -3.5f)));
             Assert.Equal(75, block.Health);
-            Assert.Equal("crack 2", Find("Cracks").GetComponent<UnityEngine.Tilemaps.Tilemap>().tiles.Values.Single().name);
+            Assert.Equal("crack 2", cracks.Values.Single().name);
             Run("click " + At(new Vector2(0.5f, -3.5f)));
             Assert.Equal(100, block.Health);
-            Assert.Empty(Find("Cracks").GetComponent<UnityEngine.Tilemaps.Tilemap>().tiles);
+            Assert.Empty(cracks);
         }
 
         [Fact]
