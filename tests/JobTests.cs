@@ -182,6 +182,8 @@ namespace JalroNex.Tests
             Assert.Equal(2, Find("Aspy").GetComponent<Animator>().parameters["Shock"]);
             Assert.All(Enemies, e => Assert.True(e.IsWithMare));
             Assert.False(Mares[1].IsCaught);
+            Run("wait 0.1");
+            Assert.All(Enemies, e => Assert.Equal(3.5f / 2, e.GetComponent<UnityEngine.AI.NavMeshAgent>().speed));
             WaitUntil(() => UnitManager.UnitCount == 1, 8f);
         }
 

@@ -256,7 +256,7 @@ namespace JalroNex.Game.Enemies
                 _agent.SetDestination(Spawn.position);
 
                 _gotoPosition = Spawn.position;
-                _speed = _startSpeed / 2;
+                Speed = _startSpeed / 2;
 
                 if (Vector2.Distance(transform.position, _gotoPosition) < 0.2f)
                 {
