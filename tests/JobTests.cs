@@ -211,6 +211,7 @@ namespace JalroNex.Tests
             Assert.Equal(1f, Time.timeScale);
             Run("click " + PauseButton, "key Escape");
             Assert.False(Find("Pause Panel").activeSelf);
+            Assert.Equal(1f, Time.timeScale);
         }
 
         [Fact]

@@ -43,6 +43,7 @@ namespace JalroNex.Game.UI
             {
                 Instance.OpenedPopup.SetActive(false);
                 Instance.OpenedPopup = null;
+                Time.timeScale = 1f;
             }
         }
     }
