@@ -190,7 +190,12 @@ namespace JalroNex.Tests
         [Fact]
         public void End_TheGameOverPanelOpensWhenNoMareIsLeftAndELoadsTheMenu()
         {
-            WaitUntil(() => UnitManager.UnitCount == 0, 180f);
+            var console = Console.Out;
+            var log = new System.IO.StringWriter();
+            Console.SetOut(log);
+            try { WaitUntil(() => UnitManager.UnitCount == 0, 180f); }
+            finally { Console.SetOut(console); }
+            Assert.DoesNotContain("Exception", log.ToString());
             Assert.Equal("Game Over Panel", PopupManager.Instance.OpenedPopup.name);
             Run("key E");
             Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);

@@ -179,7 +179,7 @@ namespace JalroNex.Game.Enemies
                 {
                     if (hit.collider.gameObject.CompareTag(UNIT_TAG))
                     {
-                        Vector2 direction = ((Vector2)GetClosestUnit().transform.position - (Vector2)transform.position).normalized;
+                        Vector2 direction = ((Vector2)hit.collider.transform.position - (Vector2)transform.position).normalized;
 
                         RaycastHit2D ray = Physics2D.Raycast(transform.position, direction, _rayDistance, (int)_rayLayerMask);
 
