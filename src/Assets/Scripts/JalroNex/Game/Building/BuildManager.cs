@@ -103,8 +103,8 @@ namespace JalroNex.Game.Building
 
         private void Break()
         {
-            var wordlPos = _mainCamera.ScreenToWorldPoint(Input.mousePosition);
-            var cellPos = WorldBlocks.WorldToCell(wordlPos);
+            var worldPos = _mainCamera.ScreenToWorldPoint(Input.mousePosition);
+            var cellPos = WorldBlocks.WorldToCell(worldPos);
 
             if (WorldBlocks.BlockExists(cellPos))
             {
@@ -121,8 +121,8 @@ namespace JalroNex.Game.Building
         {
             _previewBlockOutline.SetActive(true);
 
-            var wordlPos = _mainCamera.ScreenToWorldPoint(Input.mousePosition);
-            var cellPos = WorldBlocks.WorldToCell(wordlPos);
+            var worldPos = _mainCamera.ScreenToWorldPoint(Input.mousePosition);
+            var cellPos = WorldBlocks.WorldToCell(worldPos);
             _previewBlockOutline.transform.localPosition = WorldBlocks.GetCellCenterWorld(cellPos);
         }
 

@@ -44,12 +44,12 @@ namespace JalroNex.Game.Mouse
             Cursor.SetCursor(texture, hotSpot, CursorMode.Auto);
         }
 
-        private bool IsPointerOverUIElement(List<RaycastResult> eventSystemRaysastResults)
+        private bool IsPointerOverUIElement(List<RaycastResult> eventSystemRaycastResults)
         {
-            for (int i = 0; i < eventSystemRaysastResults.Count; i++)
+            for (int i = 0; i < eventSystemRaycastResults.Count; i++)
             {
-                var curRaysastResult = eventSystemRaysastResults[i];
-                if (curRaysastResult.gameObject.layer == _uiLayer)
+                var curRaycastResult = eventSystemRaycastResults[i];
+                if (curRaycastResult.gameObject.layer == _uiLayer)
                     return true;
             }
             return false;
@@ -59,9 +59,9 @@ namespace JalroNex.Game.Mouse
         {
             PointerEventData eventData = new(EventSystem.current);
             eventData.position = Input.mousePosition;
-            List<RaycastResult> raysastResults = new();
-            EventSystem.current.RaycastAll(eventData, raysastResults);
-            return raysastResults;
+            List<RaycastResult> raycastResults = new();
+            EventSystem.current.RaycastAll(eventData, raycastResults);
+            return raycastResults;
         }
     }
 }
