@@ -33,10 +33,10 @@ namespace JalroNex.Game.Building
             foreach (var block in BlockDatabase.Blocks)
             {
                 var go = Instantiate(_blockButtonPrefab, _panelRoot);
-                var but = go.GetComponent<BlockButton>();
-                but.SetInfo(block);
-                but.SetInteractable(but.Block.CheckCanCraft());
-                _blockButtons.Add(but);
+                var button = go.GetComponent<BlockButton>();
+                button.SetInfo(block);
+                button.SetInteractable(button.Block.CheckCanCraft());
+                _blockButtons.Add(button);
             }
 
             for (int i = 0; i < childCount; i++)

@@ -110,8 +110,8 @@ namespace JalroNex.Game.Building
             {
                 var blockCraftIngredients = WorldBlocks.GetBlock(cellPos).BlockData.Craft.Ingredients;
 
-                foreach (var i in blockCraftIngredients)
-                    ResourceManager.AddResources(i.Resource, i.Count / 2);
+                foreach (var ingredient in blockCraftIngredients)
+                    ResourceManager.AddResources(ingredient.Resource, ingredient.Count / 2);
 
                 WorldBlocks.BreakBlock(cellPos);
             }

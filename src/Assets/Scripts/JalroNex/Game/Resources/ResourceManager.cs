@@ -27,23 +27,23 @@ namespace JalroNex.Game.Resources
             Instance = this;
         }
 
-        public static void AddResources(ResourceData ResourceData, int count)
+        public static void AddResources(ResourceData resourceData, int count)
         {
-            var newCount = Instance.Resources[ResourceData] + count;
-            Instance.Resources[ResourceData] = newCount;
-            Instance.OnResourceChanged?.Invoke(ResourceData, count);
+            var newCount = Instance.Resources[resourceData] + count;
+            Instance.Resources[resourceData] = newCount;
+            Instance.OnResourceChanged?.Invoke(resourceData, count);
         }
 
-        public static void RemoveResources(ResourceData ResourceData, int count)
+        public static void RemoveResources(ResourceData resourceData, int count)
         {
-            var newCount = Instance.Resources[ResourceData] - count;
-            Instance.Resources[ResourceData] = newCount;
-            Instance.OnResourceChanged?.Invoke(ResourceData, count);
+            var newCount = Instance.Resources[resourceData] - count;
+            Instance.Resources[resourceData] = newCount;
+            Instance.OnResourceChanged?.Invoke(resourceData, count);
         }
 
-        public static int GetResourcesCount(ResourceData ResourceData)
+        public static int GetResourcesCount(ResourceData resourceData)
         {
-            return Instance.Resources[ResourceData];
+            return Instance.Resources[resourceData];
         }
     }
 }

@@ -22,12 +22,12 @@ namespace JalroNex.Game.Units
             var bangIndex = Random.Range(0, MareSpritesDatabase.Bangs.Length);
             var maneBackIndex = Random.Range(0, MareSpritesDatabase.ManeBacks.Length);
             var tailIndex = Random.Range(0, MareSpritesDatabase.Tails.Length);
-            var cutieMarkIndex = Random.Range(0, MareSpritesDatabase.Cutiemark.Length);
+            var cutieMarkIndex = Random.Range(0, MareSpritesDatabase.CutieMarks.Length);
 
             _bang.sprite = MareSpritesDatabase.Bangs[bangIndex];
             _maneBack.sprite = MareSpritesDatabase.ManeBacks[maneBackIndex];
             _tail.sprite = MareSpritesDatabase.Tails[tailIndex];
-            _cutieMark.sprite = MareSpritesDatabase.Cutiemark[cutieMarkIndex];
+            _cutieMark.sprite = MareSpritesDatabase.CutieMarks[cutieMarkIndex];
         }
 
         private void Colorize()

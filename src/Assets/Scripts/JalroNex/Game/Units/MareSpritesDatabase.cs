@@ -9,7 +9,7 @@ namespace JalroNex.Game.Units
         public static readonly Sprite[] Bangs = Load("Bangs");
         public static readonly Sprite[] ManeBacks = Load("ManeBacks");
         public static readonly Sprite[] Tails = Load("Tails");
-        public static readonly Sprite[] Cutiemark = Load("CutieMarks");
+        public static readonly Sprite[] CutieMarks = Load("CutieMarks");
 
         private static Sprite[] Load(string folder) => UnityEngine.Resources.LoadAll<Sprite>(MARE_SPRITES_FOLDER_PATH + folder);
     }
