@@ -23,7 +23,7 @@ namespace JalroNex.Game.Building
         private void Start()
         {
             Instance = this;
-            int childCount = _panelRoot.transform.childCount;
+            int childCount = _panelRoot.childCount;
             Transform[] targetChildren = new Transform[childCount];
             for (int i = 0; i < childCount; i++)
             {

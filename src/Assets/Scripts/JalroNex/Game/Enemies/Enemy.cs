@@ -181,12 +181,12 @@ namespace JalroNex.Game.Enemies
                     {
                         Vector2 direction = ((Vector2)hit.collider.transform.position - (Vector2)transform.position).normalized;
 
-                        RaycastHit2D ray = Physics2D.Raycast(transform.position, direction, _rayDistance, (int)_rayLayerMask);
+                        RaycastHit2D ray = Physics2D.Raycast(transform.position, direction, _rayDistance, _rayLayerMask);
 
                         if (ray.collider != null && ray.collider.gameObject.CompareTag(UNIT_TAG))
                         {
                             Unit unit = hit.collider.gameObject.GetComponent<Unit>();
-                            if (!unit.IsCaught == true)
+                            if (!unit.IsCaught)
                             {
                                 unit.SetUnitActive(false);
 
@@ -212,7 +212,7 @@ namespace JalroNex.Game.Enemies
                     {
                         if (_hitCooldownTime >= EnemyData.HitCooldown)
                         {
-                            var block = WorldBlocks.GetBlockSafe((Vector3)hit.point);
+                            var block = WorldBlocks.GetBlockSafe(hit.point);
                             if (block != null)
                             {
                                 block.Health -= EnemyData.Damage;
@@ -291,11 +291,9 @@ namespace JalroNex.Game.Enemies
 
         private Unit GetClosestUnit()
         {
-            var result = UnitManager.GetUnits()
+            return UnitManager.GetUnits()
             .OrderBy(unit => Vector2.Distance(transform.position, unit.transform.position))
             .FirstOrDefault(unit => !unit.IsCaught);
-
-            return result;
         }
 
         private IEnumerator GoofyCircleProcess()

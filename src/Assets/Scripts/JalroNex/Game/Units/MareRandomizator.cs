@@ -54,7 +54,7 @@ namespace JalroNex.Game.Units
         public Color[] GetColors()
         {
             var colors = new Color[3];
-            var baseHue = UnityEngine.Random.value;
+            var baseHue = Random.value;
 
             var saturation = Random.Range(0.2f, 0.4f);
             var brightness = Random.Range(0.7f, 1.0f);

@@ -62,17 +62,13 @@ namespace JalroNex.Game.Units
                 else
                 {
                     var index = 0;
-                        
-                    var offset = _movePointsOffset;
-
-                    var centerPoint = mouseWorldPos;
                     foreach (var unit in UnitManager.GetUnits())
                     {
                         if (!unit.Selected) continue;
                         var row = index / 3;
                         var col = index % 3;
-                        var localOffset = new Vector2(col * offset, row * offset);
-                        var targetPoint = centerPoint + localOffset;
+                        var localOffset = new Vector2(col * _movePointsOffset, row * _movePointsOffset);
+                        var targetPoint = mouseWorldPos + localOffset;
                         unit.MoveTo(targetPoint);
                         index++;
                     }
